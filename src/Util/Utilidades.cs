@@ -185,7 +185,7 @@ namespace ZendeVik.Util
             return "";
         }
 
-        public static Nivel BuscaNivel(int id, string tipo, int? idPai)
+        public static Nivel BuscaNivel(int id, string tipo, int? idPai = null)
         {
             if (tipo == Enum.NivelEnum.Secao && idPai != null)
             {

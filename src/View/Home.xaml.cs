@@ -21,7 +21,7 @@ namespace ZendeVik.View
         private Nivel nivel;
         private int qtdCardsRemovidos = 0;
 
-        public Home(Situacao situacao, Nivel nivel, Nivel nivelPai, bool verificaUltimaPagina)
+        public Home(Situacao situacao, Nivel nivel, Nivel nivelPai = null, bool verificaUltimaPagina = false)
         {
             InitializeComponent();
 

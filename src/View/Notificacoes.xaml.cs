@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Plugin.Badge;
 using ZendeVik.ViewModel;
 using ZendeVik.Model;
-using ZendeVik.Srv;
 
 using Plugin.Settings;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using ZendeVik.Model;
-using ZendeVik.Repository;
 using ZendeVik.Util;
 using ZendeVik.ViewModel;
 using System.Collections.Generic;

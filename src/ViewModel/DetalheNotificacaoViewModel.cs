@@ -5,7 +5,6 @@ using ZendeVik.View;
 using ZendeVik.Model;
 using ZendeVik.Enum;
 using Acr.UserDialogs;
-using ZendeVik.Data;
 
 namespace ZendeVik.ViewModel
 {

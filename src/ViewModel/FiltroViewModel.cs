@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ZendeVik.Enum;
 using ZendeVik.Model;
-using ZendeVik.PropertyChangedVM;
 using ZendeVik.Util;
 using ZendeVik.View;
 using System;

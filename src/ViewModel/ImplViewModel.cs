@@ -1,7 +1,6 @@
 using System.Net.Http;
 using Newtonsoft.Json;
 using ZendeVik.Model;
-using ZendeVik.View.Popup;
 using Xamarin.Forms;
 
 namespace ZendeVik.ViewModel

@@ -6,7 +6,6 @@ using Newtonsoft.Json.Linq;
 using ZendeVik.Model;
 using ZendeVik.Util;
 using Xamarin.Forms;
-using static ZendeVik.Model.ContainerMessage;
 
 namespace ZendeVik.ViewModel
 {
