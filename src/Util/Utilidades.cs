@@ -16,7 +16,7 @@ namespace ZendeVik.Util
         public static ObservableCollection<Informacao> Informacoes { get; set; }
         public static int QtdInformacoes = 23;
 
-        public static DateTime LastTouch = DateTime.Now;
+        public static DateTime LastTouch = DateTime.MinValue;
 
         public static List<Nivel> ListaNos = new List<Nivel>();
 
