@@ -1,0 +1,83 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+namespace ZendeVik.Tests
+{
+    /// <summary>
+    /// Sobe uma vez o stand-in do servidor numa porta livre de 127.0.0.1, parado quando os testes
+    /// terminam; cada sessão é um telefone com armazenamento próprio, guiado pelos mesmos comandos
+    /// que uma pessoa digita.
+    /// </summary>
+    public sealed class Servidor
+    {
+        static readonly Lazy<Servidor> instancia = new Lazy<Servidor>(() => new Servidor());
+        public static Servidor Instancia => instancia.Value;
+
+        public static readonly string Raiz = AcharRaiz();
+        static readonly string Configuracao = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+        readonly Process processo;
+        public int Porta { get; }
+
+        Servidor()
+        {
+            var escuta = new TcpListener(IPAddress.Loopback, 0);
+            escuta.Start();
+            Porta = ((IPEndPoint)escuta.LocalEndpoint).Port;
+            escuta.Stop();
+            processo = Process.Start(new ProcessStartInfo("dotnet", $"{Dll("Server")} --urls http://127.0.0.1:{Porta}") { RedirectStandardOutput = true });
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => processo.Kill();
+            for (int i = 0; i < 100; i++)
+            {
+                try { using (new TcpClient("127.0.0.1", Porta)) return; }
+                catch (SocketException) { Thread.Sleep(200); }
+            }
+            throw new InvalidOperationException("o servidor não subiu");
+        }
+
+        public static string Dll(string projeto) => Path.Combine(Raiz, "stubs", projeto, "bin", Configuracao, "net10.0", projeto + ".dll");
+
+        static string AcharRaiz()
+        {
+            var pasta = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(pasta.FullName, "ZendeVik.slnx")))
+                pasta = pasta.Parent;
+            return pasta.FullName;
+        }
+
+    }
+
+    public class Celular
+    {
+        readonly Servidor servidor;
+        readonly string armazenamento = Directory.CreateTempSubdirectory("zendevik").FullName;
+
+        public Celular(bool comServidor = true) => servidor = comServidor ? Servidor.Instancia : null;
+
+        /// <summary>Inicia o app, digita os comandos, fecha o app e devolve tudo o que o telefone mostrou.</summary>
+        public string Rodar(params string[] comandos)
+        {
+            var inicio = new ProcessStartInfo("dotnet", Servidor.Dll("Phone")) { RedirectStandardInput = true, RedirectStandardOutput = true };
+            inicio.Environment["ZENDEVIK_ARMAZENAMENTO"] = armazenamento;
+            if (servidor != null)
+            {
+                inicio.Environment["ZENDEVIK_API"] = $"http://127.0.0.1:{servidor.Porta}/api/";
+                inicio.Environment["ZENDEVIK_WS"] = $"ws://127.0.0.1:{servidor.Porta}/connect/";
+            }
+            using var telefone = Process.Start(inicio);
+            telefone.StandardInput.WriteLine(string.Join("\n", comandos.Append("quit")));
+            telefone.StandardInput.Close();
+            var saida = telefone.StandardOutput.ReadToEndAsync();
+            Assert.True(telefone.WaitForExit(120000), "o telefone não fechou");
+            return saida.Result;
+        }
+
+        /// <summary>Os comandos do primeiro login do usuário do README, passando a apresentação, até a Home da raiz.</summary>
+        public static readonly string[] Login = { "type Usuário gestor", "type Senha zendevik", "tap ENTRAR", "wait Pular", "tap Pular", "wait Senhas na Fila" };
+    }
+}

@@ -1,0 +1,32 @@
+using Xunit;
+
+namespace ZendeVik.Tests
+{
+    public class LoginTests
+    {
+        [Fact]
+        public void CamposVaziosSaoRecusadosSemServidor()
+        {
+            var saida = new Celular(comServidor: false).Rodar("tap ENTRAR");
+
+            Assert.Contains("[alerta] Erro: Usuário e senha são obrigatórios.", saida);
+        }
+
+        [Fact]
+        public void SenhaErradaEhRecusada()
+        {
+            var saida = new Celular().Rodar("type Usuário gestor", "type Senha errada", "tap ENTRAR");
+
+            Assert.Contains("[alerta] Erro: Usuário e/ou senha inválidos.", saida);
+        }
+
+        [Fact]
+        public void LoginChegaNaHomeDaRaizComOsNumerosDoServidor()
+        {
+            var saida = new Celular().Rodar(Celular.Login);
+
+            Assert.Contains("=== Home — Grupo Horizonte ===", saida);
+            Assert.Contains("[card] Atendimentos | 358 |", saida);
+        }
+    }
+}
