@@ -157,6 +157,8 @@ namespace Phone
                     if (string.IsNullOrWhiteSpace(texto))
                         return null;
                     var cor = comCor ? NomeDeCor(l.TextColor, true) ?? NomeDeCor(l.BackgroundColor, true) : null;
+                    if (l.FontAttributes.HasFlag(FontAttributes.Bold))
+                        cor = cor == null ? "negrito" : cor + ", negrito";
                     return cor == null ? texto : $"{texto} ({cor})";
                 case Button b:
                     return $"[botão {b.Text}]" + (b.IsEnabled ? "" : " (desabilitado)");
