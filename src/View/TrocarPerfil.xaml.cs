@@ -22,7 +22,8 @@ namespace ZendeVik.View
 
         /// <summary>
         /// The chosen profile's id is kept as "idPerfil" and the session is rebuilt by the Login
-        /// page's automatic entry, whose MontarArvore reads it.
+        /// page's automatic entry, whose MontarArvore reads it. As when a profile is first taken,
+        /// the stored indicators are cleared so that the new profile's parameters apply.
         /// </summary>
         public void OnItemTapped(object sender, ItemTappedEventArgs e)
         {
@@ -33,6 +34,7 @@ namespace ZendeVik.View
                 return;
 
             Utilidades.AdicionaPropriedade("idPerfil", perfil.Id);
+            Utilidades.LimparInformacoes();
             Application.Current.MainPage = new Login();
         }
     }
