@@ -7,7 +7,7 @@ namespace ZendeVik.Tests
         [Fact]
         public void CamposVaziosSaoRecusadosSemServidor()
         {
-            var saida = new Celular(comServidor: false).Rodar("tap ENTRAR");
+            var saida = new Celular(comServidor: false).Rodar("tap ENTRAR", "wait obrigatórios");
 
             Assert.Contains("[alerta] Erro: Usuário e senha são obrigatórios.", saida);
         }
@@ -15,7 +15,7 @@ namespace ZendeVik.Tests
         [Fact]
         public void SenhaErradaEhRecusada()
         {
-            var saida = new Celular().Rodar("type Usuário gestor", "type Senha errada", "tap ENTRAR");
+            var saida = new Celular().Rodar("type Usuário gestor", "type Senha errada", "tap ENTRAR", "wait inválidos");
 
             Assert.Contains("[alerta] Erro: Usuário e/ou senha inválidos.", saida);
         }
