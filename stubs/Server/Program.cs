@@ -13,10 +13,10 @@ var builder = WebApplication.CreateBuilder(args);
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
 
 var caminho = Path.GetFullPath(builder.Configuration["dados"] ?? Path.Combine(AppContext.BaseDirectory, "dados.json"));
-BaseDados baseDados;
+Dados dadosServidor;
 try
 {
-    baseDados = new BaseDados(caminho);
+    dadosServidor = Dados.Ler(caminho);
 }
 catch (Exception e) when (e is IOException or JsonException or InvalidDataException or UnauthorizedAccessException)
 {
@@ -41,7 +41,7 @@ app.MapPost("/api/requiretoken", async (HttpContext contexto) =>
     }
     catch (JsonException) { }
 
-    var usuario = baseDados.Atual.BuscarUsuario(login);
+    var usuario = dadosServidor.BuscarUsuario(login);
     if (usuario == null || senha == null || usuario.Senha != senha) return Results.Unauthorized();
 
     var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(20)).ToLowerInvariant();
@@ -82,9 +82,8 @@ app.Map("/connect/{token}", async (HttpContext contexto, string token) =>
             mensagem.SetLength(0);
             if (recebido.MessageType != WebSocketMessageType.Text) continue;
 
-            var dados = baseDados.Atual;
-            var usuario = dados.BuscarUsuario(login);
-            var resposta = usuario == null ? null : Respostas.Responder(dados, usuario, texto);
+            var usuario = dadosServidor.BuscarUsuario(login);
+            var resposta = usuario == null ? null : Respostas.Responder(dadosServidor, usuario, texto);
             if (resposta != null)
                 await socket.SendAsync(Encoding.UTF8.GetBytes(resposta), WebSocketMessageType.Text, true, contexto.RequestAborted);
         }
