@@ -4,7 +4,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 porta=${PORTA:-5080}
-dotnet build ZendeVik.slnx -v q -nologo >&2
+saida=$(dotnet build ZendeVik.slnx -v q -nologo 2>&1) || { echo "$saida" >&2; exit 1; }
 dotnet stubs/Server/bin/Debug/net10.0/Server.dll --urls "http://127.0.0.1:$porta" >&2 &
 servidor=$!
 trap 'kill $servidor 2>/dev/null' EXIT
