@@ -26,10 +26,7 @@ namespace ZendeVik.Tests
 
         Servidor()
         {
-            var escuta = new TcpListener(IPAddress.Loopback, 0);
-            escuta.Start();
-            Porta = ((IPEndPoint)escuta.LocalEndpoint).Port;
-            escuta.Stop();
+            Porta = Celular.PortaLivre();
             processo = Process.Start(new ProcessStartInfo("dotnet", $"{Dll("Server")} --urls http://127.0.0.1:{Porta}") { RedirectStandardOutput = true });
             AppDomain.CurrentDomain.ProcessExit += (s, e) => processo.Kill();
             for (int i = 0; i < 100; i++)
@@ -54,20 +51,32 @@ namespace ZendeVik.Tests
 
     public class Celular
     {
-        readonly Servidor servidor;
         readonly string armazenamento = Directory.CreateTempSubdirectory("zendevik").FullName;
 
-        public Celular(bool comServidor = true) => servidor = comServidor ? Servidor.Instancia : null;
+        /// <summary>A porta em que o app procura o servidor; null deixa os endereços do código.</summary>
+        public int? Porta { get; set; }
+
+        public Celular(bool comServidor = true) => Porta = comServidor ? Servidor.Instancia.Porta : null;
+
+        /// <summary>Uma porta de 127.0.0.1 onde ninguém escuta.</summary>
+        public static int PortaLivre()
+        {
+            var escuta = new TcpListener(IPAddress.Loopback, 0);
+            escuta.Start();
+            var porta = ((IPEndPoint)escuta.LocalEndpoint).Port;
+            escuta.Stop();
+            return porta;
+        }
 
         /// <summary>Inicia o app, digita os comandos, fecha o app e devolve tudo o que o telefone mostrou.</summary>
         public string Rodar(params string[] comandos)
         {
             var inicio = new ProcessStartInfo("dotnet", Servidor.Dll("Phone")) { RedirectStandardInput = true, RedirectStandardOutput = true };
             inicio.Environment["ZENDEVIK_ARMAZENAMENTO"] = armazenamento;
-            if (servidor != null)
+            if (Porta != null)
             {
-                inicio.Environment["ZENDEVIK_API"] = $"http://127.0.0.1:{servidor.Porta}/api/";
-                inicio.Environment["ZENDEVIK_WS"] = $"ws://127.0.0.1:{servidor.Porta}/connect/";
+                inicio.Environment["ZENDEVIK_API"] = $"http://127.0.0.1:{Porta}/api/";
+                inicio.Environment["ZENDEVIK_WS"] = $"ws://127.0.0.1:{Porta}/connect/";
             }
             using var telefone = Process.Start(inicio);
             telefone.StandardInput.WriteLine(string.Join("\n", comandos.Append("quit")));

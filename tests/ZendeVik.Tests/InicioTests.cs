@@ -1,8 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -35,9 +32,10 @@ namespace ZendeVik.Tests
         public void SegundoInicioSemServidorVoltaAoLoginComAviso()
         {
             var celular = new Celular();
-            var pasta = celular.Rodar(Celular.Login).Split('\n')[0].Replace("[telefone] armazenamento em ", "");
+            celular.Rodar(Celular.Login);
 
-            var saida = RodarSemServidor(pasta, "wait [campo Usuário] gestor");
+            celular.Porta = Celular.PortaLivre();
+            var saida = celular.Rodar("wait [campo Usuário] gestor");
 
             Assert.DoesNotContain("FALHOU", saida);
             Assert.Contains("[alerta] Erro: Não foi possível buscar os dados. Verifique sua conexão com a internet e tente novamente. (Fechar)", saida);
@@ -101,25 +99,6 @@ namespace ZendeVik.Tests
             Assert.Contains("=== Apresentacao (1/7) ===\n[botão Pular]\nBem-Vindo!", primeiro);
             Assert.Contains("=== Home — Grupo Horizonte ===", Apos(primeiro, "tap Pular"));
             Assert.DoesNotContain("Apresentacao", segundo);
-        }
-
-        /// <summary>Um início do app com o armazenamento dado e o servidor apontado para uma porta fechada.</summary>
-        static string RodarSemServidor(string pasta, params string[] comandos)
-        {
-            var escuta = new TcpListener(IPAddress.Loopback, 0);
-            escuta.Start();
-            var porta = ((IPEndPoint)escuta.LocalEndpoint).Port;
-            escuta.Stop();
-            var inicio = new ProcessStartInfo("dotnet", Servidor.Dll("Phone")) { RedirectStandardInput = true, RedirectStandardOutput = true };
-            inicio.Environment["ZENDEVIK_ARMAZENAMENTO"] = pasta;
-            inicio.Environment["ZENDEVIK_API"] = $"http://127.0.0.1:{porta}/api/";
-            inicio.Environment["ZENDEVIK_WS"] = $"ws://127.0.0.1:{porta}/connect/";
-            using var telefone = Process.Start(inicio);
-            telefone.StandardInput.WriteLine(string.Join("\n", comandos.Append("quit")));
-            telefone.StandardInput.Close();
-            var saida = telefone.StandardOutput.ReadToEndAsync();
-            Assert.True(telefone.WaitForExit(120000), "o telefone não fechou");
-            return saida.Result;
         }
     }
 }
