@@ -17,29 +17,28 @@ namespace Com.OneSignal
     {
         public static OneSignal Current { get; } = new OneSignal();
 
-        public bool Subscribed { get; private set; }
-        public bool Initialized { get; private set; }
-        public Dictionary<string, string> Tags { get; } = new Dictionary<string, string>();
+        bool inscrito, iniciado;
+        readonly Dictionary<string, string> tags = new Dictionary<string, string>();
 
         public event Action<Notification> NotificationReceived;
         public event Action<Notification> NotificationOpened;
 
-        public void SetSubscription(bool inscrito) => Subscribed = inscrito;
+        public void SetSubscription(bool inscrito) => this.inscrito = inscrito;
 
         public OneSignal StartInit(string appId)
         {
-            Initialized = false;
+            iniciado = false;
             return this;
         }
 
-        public void EndInit() => Initialized = true;
+        public void EndInit() => iniciado = true;
 
-        public void SendTag(string chave, string valor) => Tags[chave] = valor;
+        public void SendTag(string chave, string valor) => tags[chave] = valor;
 
         /// <summary>Chamado pelo aparelho quando chega uma notificação; diz se foi entregue.</summary>
         public bool Deliver(Notification notificacao, bool aberta)
         {
-            if (!Subscribed || !Initialized)
+            if (!inscrito || !iniciado)
                 return false;
             (aberta ? NotificationOpened : NotificationReceived)?.Invoke(notificacao);
             return true;
