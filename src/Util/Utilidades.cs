@@ -68,6 +68,16 @@ namespace ZendeVik.Util
             return null;
         }
 
+        /// <summary>
+        /// Chave da meta de um indicador em um nível: "Meta" + tipo + id + indicador. A seção leva
+        /// também a sua unidade, pois o id de uma seção se repete entre as unidades.
+        /// </summary>
+        public static string ChaveMeta(Nivel nivel, Informacao informacao)
+        {
+            string unidade = nivel.Tipo == Enum.NivelEnum.Secao ? "_" + (nivel.IdPaiAnterior ?? nivel.IdPai) : "";
+            return "Meta" + nivel.Tipo + nivel.Id + unidade + informacao.TipoInformacao.ToString();
+        }
+
         public static string GetProp(string key)
         {
             return CrossSettings.Current.GetValueOrDefault(key, "");

@@ -315,9 +315,9 @@ namespace ZendeVik.View
 
         private int BuscaMeta(Nivel nivel, Informacao informacao)
         {
-            // A per-level key (type plus Id) takes precedence, but only when its stored value is
-            // nonzero. Otherwise the type-wide default is used.
-            string meta = "Meta" + nivel.Tipo + nivel.Id + informacao.TipoInformacao.ToString();
+            // A per-level key (type plus Id, and the unit for a seção) takes precedence, but only
+            // when its stored value is nonzero. Otherwise the type-wide default is used.
+            string meta = Utilidades.ChaveMeta(nivel, informacao);
             // The default key capitalises the first letter of Tipo, for example "secao" becomes
             // "MetaSecao" followed by the indicator name. Tipo must not be empty, or the index
             // throws.

@@ -31,10 +31,9 @@ namespace ZendeVik.ViewModel
             {
                 return new Command(() =>
                 {
-                    // The key is "Meta" + level type + level id + figure name. CarregaMetas must
-                    // build exactly the same string. Time targets are stored as whole seconds, so
-                    // fractions of a second are dropped.
-                    Utilidades.AdicionaPropriedade("Meta" + Nivel.Tipo + Nivel.Id + Informacao.TipoInformacao.ToString(), Informacao.TipoConteudo.Equals(TipoConteudoEnum.Quantidade) ? Meta : (int)MetaTempo.TotalSeconds);
+                    // The key comes from Utilidades.ChaveMeta, as in CarregaMetas and Home. Time
+                    // targets are stored as whole seconds, so fractions of a second are dropped.
+                    Utilidades.AdicionaPropriedade(Utilidades.ChaveMeta(Nivel, Informacao), Informacao.TipoConteudo.Equals(TipoConteudoEnum.Quantidade) ? Meta : (int)MetaTempo.TotalSeconds);
                     UserDialogs.Instance.Toast("Meta alterada com sucesso!");
                     Navigation.PopAsync();
                 }
@@ -46,12 +45,12 @@ namespace ZendeVik.ViewModel
         {
             if (Informacao.TipoConteudo.Equals(TipoConteudoEnum.Quantidade))
             {
-                var meta = Utilidades.BuscaPropriedade("Meta" + Nivel.Tipo + Nivel.Id + Informacao.TipoInformacao.ToString());
+                var meta = Utilidades.BuscaPropriedade(Utilidades.ChaveMeta(Nivel, Informacao));
                 Meta = meta != null ? (int)meta : 0;
             }
             else if(Informacao.TipoConteudo.Equals(TipoConteudoEnum.Tempo))
             {
-                var meta = Utilidades.BuscaPropriedade("Meta" + Nivel.Tipo + Nivel.Id + Informacao.TipoInformacao.ToString());
+                var meta = Utilidades.BuscaPropriedade(Utilidades.ChaveMeta(Nivel, Informacao));
                 // If nothing is stored, the current value is kept, which is TimeSpan's default of
                 // zero unless it was set earlier.
                 MetaTempo = meta != null ? TimeSpan.FromSeconds((int)meta) : MetaTempo;

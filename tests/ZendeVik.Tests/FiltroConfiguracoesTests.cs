@@ -128,7 +128,15 @@ namespace ZendeVik.Tests
                 "back", "wait Senhas na Fila | 14 | 10",
                 "hold Senhas na Fila", "wait Deseja alterar", "answer Não",
                 "hold Senhas na Fila", "wait Deseja alterar", "answer Sim", "wait Meta Específica",
-                "type Senhas na Fila 20", "tap Salvar", "wait Senhas na Fila | 14 | 20"));
+                "type Senhas na Fila 20", "tap Salvar", "wait Senhas na Fila | 14 | 20",
+                // A meta de uma seção vale só na sua unidade: a Caixa do Cambuí tem o mesmo id.
+                "tap Grupo Horizonte", "wait Agência Centro", "tap Agência Centro", "wait Atendimentos | 117 |",
+                "tap Atendimentos", "wait Caixa (Agência Centro)", "tap Caixa", "wait Atendimentos | 81 |",
+                "hold Atendimentos", "wait Deseja alterar", "answer Sim", "wait Meta Específica",
+                "type Atendimentos 50", "tap Salvar", "wait Atendimentos | 81 | 50",
+                "tap home.png", "wait Atendimentos | 358 |", "tap Grupo Horizonte", "wait Agência Cambuí",
+                "tap Agência Cambuí", "wait Atendimentos | 83 |", "tap Atendimentos", "wait Caixa (Agência Cambuí)",
+                "tap Caixa", "wait Atendimentos | 53 |", "tap home.png", "wait Atendimentos | 358 |"));
             var depois = celular.Rodar("wait Senhas na Fila", "tap perfil.png", "wait Sair", "tap Senhas na Fila", "wait Metas");
 
             Assert.DoesNotContain("FALHOU", saida + depois);
@@ -140,6 +148,8 @@ namespace ZendeVik.Tests
             Assert.Contains("[aviso] Meta alterada com sucesso!", saida);
             Assert.Contains("[card] Senhas na Fila | 14 | 20 (azul)", Depois(saida, "wait Senhas na Fila | 14 | 20"));
             Assert.Contains("[card] Senhas na Fila | 14 | 20 (azul)", depois);
+            Assert.Contains("[card] Atendimentos | 81 | 50 (azul)", saida);
+            Assert.Contains("[card] Atendimentos | 53 | Meta não definida (cinza)", Depois(saida, "wait Atendimentos | 53 |"));
             Assert.Contains("- Empresa | [campo] 10\n", depois);
             Assert.Contains("- Unidade | [campo] 5\n", depois);
         }
