@@ -256,8 +256,9 @@ namespace ZendeVik.ViewModel
                             Utilidades.AdicionaPropriedade("UltimaTela", JsonConvert.SerializeObject(u));
 
                             // Replaces MainPage with a new navigation stack instead of pushing
-                            // onto the current one.
-                            var navigationPage = new NavigationPage(new View.Home(situacao, Utilidades.NivelRoot, null, true))
+                            // onto the current one. The root gets an empty Situacao, so it fetches
+                            // its own figures instead of showing the target level's.
+                            var navigationPage = new NavigationPage(new View.Home(new Situacao(), Utilidades.NivelRoot, null, true))
                             {
                                 BarBackgroundColor = Color.FromHex("#1a5f89"),
                                 BarTextColor = Color.White

@@ -57,6 +57,7 @@ namespace ZendeVik.Tests
                 "tap notificacao.png", "wait Guichê parado", "tap Guichê parado", "wait Texto",
                 "tap Excluir", "answer Sim", "wait === Notificacoes",
                 "tap Fila alta na Agência Centro", "wait Texto", "tap Navegar", "wait Home — Agência Centro",
+                "tap Grupo Horizonte", "wait Home — Grupo Horizonte", "wait Senhas na Fila |",
                 "push {\"id\":\"n3\",\"texto\":\"Espera longa\",\"idUnidade\":61}",
                 "wait [badge 1]", "tap notificacao.png", "wait Espera longa", "tap Excluir", "answer Sim", "wait (lista vazia)"));
 
@@ -65,6 +66,8 @@ namespace ZendeVik.Tests
             Assert.Contains("[aviso] Notificação excluída com sucesso!", saida);
             Assert.DoesNotContain("Guichê parado", saida.Split("> wait === Notificacoes")[1].Split("> tap")[0]);
             Assert.Contains("[botão Campinas]", saida.Split("> wait Home — Agência Centro")[1]);
+            // A raiz refeita pelo Navegar mostra os seus números, não os da unidade.
+            Assert.Contains("[card] Atendimentos | 358 |", saida.Split("> wait Senhas na Fila |")[1]);
             Assert.Contains("[pergunta] Excluir: Você tem certeja que deseja excluir as notificações? (Sim / Não)", saida);
             // Excluídas todas, o número no ícone do app (1, a não lida) zera.
             var todas = saida.Substring(saida.LastIndexOf("> answer Sim"));
