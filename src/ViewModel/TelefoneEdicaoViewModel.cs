@@ -93,9 +93,9 @@ namespace ZendeVik.ViewModel
                                 if (int.Parse(tel[0].ToString()) == this.tel.Id)
                                 {
                                     String insert = tel[0] + ";" + Nome + ";" + Telefone;
-                                    // Replace swaps every occurrence of the record text, not just
-                                    // the one with this id.
-                                    String result = (Application.Current.Properties[propriedade].ToString().Replace(item, insert));
+                                    // Every record follows a comma, so matching it with its comma
+                                    // keeps a record whose text ends the same way untouched.
+                                    String result = (Application.Current.Properties[propriedade].ToString().Replace("," + item, "," + insert));
                                     Utilidades.AdicionaPropriedade(propriedade, result);
                                 }
                             }
@@ -128,9 +128,9 @@ namespace ZendeVik.ViewModel
                         {
                             if (int.Parse(tel[0].ToString()) == this.tel.Id)
                             {
-                                // Removing the record leaves its separating comma behind, which
-                                // the empty-item checks skip later.
-                                String result = (Application.Current.Properties[propriedade].ToString().Replace(item, ""));
+                                // Matched with its leading comma, as in the edit, which is kept
+                                // behind; the empty-item checks skip it later.
+                                String result = (Application.Current.Properties[propriedade].ToString().Replace("," + item, ","));
                                 Utilidades.AdicionaPropriedade(propriedade, result);
                             }
                         }

@@ -51,7 +51,8 @@ namespace ZendeVik.Tests
 
     public class Celular
     {
-        readonly string armazenamento = Directory.CreateTempSubdirectory("zendevik").FullName;
+        /// <summary>A pasta do aparelho: propriedades, configurações e banco do app.</summary>
+        public readonly string Armazenamento = Directory.CreateTempSubdirectory("zendevik").FullName;
 
         /// <summary>A porta em que o app procura o servidor; null deixa os endereços do código.</summary>
         public int? Porta { get; set; }
@@ -72,7 +73,7 @@ namespace ZendeVik.Tests
         public string Rodar(params string[] comandos)
         {
             var inicio = new ProcessStartInfo("dotnet", Servidor.Dll("Phone")) { RedirectStandardInput = true, RedirectStandardOutput = true };
-            inicio.Environment["ZENDEVIK_ARMAZENAMENTO"] = armazenamento;
+            inicio.Environment["ZENDEVIK_ARMAZENAMENTO"] = Armazenamento;
             if (Porta != null)
             {
                 inicio.Environment["ZENDEVIK_API"] = $"http://127.0.0.1:{Porta}/api/";

@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace ZendeVik.Tests
@@ -18,7 +20,12 @@ namespace ZendeVik.Tests
                 "tap telefone.png", "wait Helena Duarte", "tap Novo", "wait Número do Telefone",
                 "tap Salvar", "answer Fechar",
                 "type Contato Joana", "type Número do Telefone 11912345678", "tap Salvar", "wait - Joana |"));
-            // Um segundo início do app acha o telefone guardado.
+            // Registros 12 e 22 cujos textos terminam como o do 2 antes e depois da edição.
+            var arquivo = Path.Combine(celular.Armazenamento, "propriedades.json");
+            var propriedades = JsonNode.Parse(File.ReadAllText(arquivo));
+            propriedades["Telefones_empresa_1"]["valor"] += ",12;Joana;(11)912345678,22;Joana Silva;(11)912345678";
+            File.WriteAllText(arquivo, propriedades.ToJsonString());
+            // Um segundo início do app acha os telefones guardados; editar e excluir o 2 não toca nos outros.
             var segundo = celular.Rodar("wait Senhas na Fila", "tap telefone.png", "wait - Joana |",
                 "tap Joana > telefone_preto.png", "tap Joana", "wait Edição", "type Contato Joana Silva", "tap Salvar",
                 "wait - Joana Silva |", "tap Joana Silva", "wait Edição", "tap Excluir", "answer Sim", "wait === Telefones");
@@ -28,9 +35,10 @@ namespace ZendeVik.Tests
             Assert.Contains("- Joana | (11)912345678 | [imagem telefone_preto.png]", primeiro);
             Assert.Contains("Ligando para 11912345678", segundo);
             Assert.Contains("[aviso] Telefone alterado com sucesso.", segundo);
+            Assert.Contains("- Joana Silva | (11)912345678 | [imagem telefone_preto.png]\n- Joana | (11)912345678", segundo);
             Assert.Contains("[pergunta] Excluir: Você tem certeja que deseja excluir o telefone? (Sim / Não)", segundo);
             Assert.Contains("- Helena Duarte | (11) 3000-1000", UltimaTela(segundo));
-            Assert.DoesNotContain("Joana", UltimaTela(segundo));
+            Assert.EndsWith("- Joana | (11)912345678 | [imagem telefone_preto.png]\n- Joana Silva | (11)912345678 | [imagem telefone_preto.png]\n> quit\n[app fechado]\n", UltimaTela(segundo));
         }
 
         [Fact]
