@@ -89,5 +89,8 @@ namespace ZendeVik.Tests
 
         /// <summary>Os comandos do primeiro login do usuário do README, passando a apresentação, até a Home da raiz.</summary>
         public static readonly string[] Login = { "type Usuário gestor", "type Senha zendevik", "tap ENTRAR", "wait Pular", "tap Pular", "wait Senhas na Fila" };
+
+        /// <summary>Os comandos do Login seguidos dos dados.</summary>
+        public static string[] DepoisDoLogin(params string[] comandos) => Login.Concat(comandos).ToArray();
     }
 }

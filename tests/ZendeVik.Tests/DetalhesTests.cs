@@ -7,7 +7,7 @@ namespace ZendeVik.Tests
     /// <summary>Descer por um card (Detalhes), os números de um atendente, o resumo das unidades e as senhas em espera.</summary>
     public class DetalhesTests
     {
-        static string Rodar(params string[] comandos) => new Celular().Rodar(Celular.Login.Concat(comandos).ToArray());
+        static string Rodar(params string[] comandos) => new Celular().Rodar(Celular.DepoisDoLogin(comandos));
 
         /// <summary>O que o grupo 1 do padrão pegou em cada tela escrita, na ordem.</summary>
         static string[] Valores(string saida, string padrao) => Regex.Matches(saida, padrao).Select(m => m.Groups[1].Value).ToArray();

@@ -5,8 +5,6 @@ namespace ZendeVik.Tests
 {
     public class FiltroConfiguracoesTests
     {
-        static string[] Logado(params string[] comandos) => Celular.Login.Concat(comandos).ToArray();
-
         /// <summary>O que o telefone escreveu depois da última vez que recebeu o comando, até o comando seguinte.</summary>
         static string Depois(string saida, string comando)
         {
@@ -18,7 +16,7 @@ namespace ZendeVik.Tests
         [Fact]
         public void FiltroEscolheEDesmarcaNiveisListaAsSenhasDaUnidadeEVaiAoNivel()
         {
-            var saida = new Celular().Rodar(Logado(
+            var saida = new Celular().Rodar(Celular.DepoisDoLogin(
                 "tap filtro.png", "wait Países",
                 "tap Grupo Horizonte", "wait Países",
                 "tap Brasil", "wait Regiões", "tap Sudeste", "wait Estados",
@@ -42,7 +40,7 @@ namespace ZendeVik.Tests
         [Fact]
         public void PesquisaNomeAchaPorParteDoNomeListaAsSenhasEVaiAoNivel()
         {
-            var saida = new Celular().Rodar(Logado(
+            var saida = new Celular().Rodar(Celular.DepoisDoLogin(
                 "tap filtro.png", "wait Seleção de Nível", "tap Filtrar", "wait Níveis Encontrados",
                 "type pesquisar cambui", "wait Níveis Encontrados",
                 "tap Agência Cambuí > listagem.png", "wait Senhas em Espera",
@@ -61,7 +59,7 @@ namespace ZendeVik.Tests
         [Fact]
         public void SemSenhasEmEsperaAPesquisaEOFiltroAvisam()
         {
-            var saida = new Celular().Rodar(Logado(
+            var saida = new Celular().Rodar(Celular.DepoisDoLogin(
                 "tap filtro.png", "wait Seleção de Nível", "tap Filtrar", "wait Níveis Encontrados",
                 "type pesquisar gonzaga", "wait Níveis Encontrados",
                 "tap Agência Gonzaga > listagem.png", "wait nesta unidade.", "answer Fechar",
@@ -78,7 +76,7 @@ namespace ZendeVik.Tests
         public void ConfiguracoesDesligamEMovemIndicadoresMostramAAjudaESaem()
         {
             var celular = new Celular();
-            var saida = celular.Rodar(Logado(
+            var saida = celular.Rodar(Celular.DepoisDoLogin(
                 "tap perfil.png", "wait Sair",
                 "toggle Atendimento Real", "wait Atendimento Real | [desligado]",
                 "tap Senhas na Fila > subir", "tap Atendimentos > descer",
@@ -105,7 +103,7 @@ namespace ZendeVik.Tests
         [Fact]
         public void NasPontasAsSetasNaoMovemESairComNaoFicaNasConfiguracoes()
         {
-            var saida = new Celular().Rodar(Logado(
+            var saida = new Celular().Rodar(Celular.DepoisDoLogin(
                 "tap perfil.png", "wait Sair",
                 "tap Atendimento Real > subir", "tap Tempo Médio Espera Efetivo > descer",
                 "tap Sair", "wait Deseja sair", "answer Não", "wait Sair"));
@@ -122,7 +120,7 @@ namespace ZendeVik.Tests
         public void MetasPorTipoEDoNivelDaoACorDoCardEFicamParaOProximoInicio()
         {
             var celular = new Celular();
-            var saida = celular.Rodar(Logado(
+            var saida = celular.Rodar(Celular.DepoisDoLogin(
                 "tap perfil.png", "wait Sair", "tap Senhas na Fila", "wait Metas",
                 "type Empresa 10x", "type Unidade 5", "tap Salvar", "wait Sair",
                 "back", "wait Senhas na Fila | 14 | 10",

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -7,8 +6,6 @@ namespace ZendeVik.Tests
 {
     public class InicioTests
     {
-        static string[] Depois(params string[] comandos) => Celular.Login.Concat(comandos).ToArray();
-
         // O que o telefone mostrou depois do comando dado (a partir do seu eco).
         static string Apos(string saida, string comando) => saida.Substring(saida.LastIndexOf("> " + comando + "\n"));
 
@@ -16,7 +13,7 @@ namespace ZendeVik.Tests
         public void SegundoInicioEntraSozinhoENoUltimoNivelVisto()
         {
             var celular = new Celular();
-            celular.Rodar(Depois("tap Senhas na Fila", "wait Portugal", "tap Brasil", "wait [botão Brasil]"));
+            celular.Rodar(Celular.DepoisDoLogin("tap Senhas na Fila", "wait Portugal", "tap Brasil", "wait [botão Brasil]"));
 
             var saida = celular.Rodar("wait [botão Brasil]", "back", "wait Senhas na Fila");
 
@@ -46,7 +43,7 @@ namespace ZendeVik.Tests
         public void HomeMostraOsCardsComACorDaMetaAtualizaEVoltaPeloBreadcrumb()
         {
             var antes = DateTime.Now;
-            var saida = new Celular().Rodar(Depois(
+            var saida = new Celular().Rodar(Celular.DepoisDoLogin(
                 "hold Senhas na Fila", "answer Sim", "wait Salvar", "type Senhas na Fila 10", "tap Salvar", "wait Senhas na Fila | 14 | 10",
                 "hold Atendimentos", "answer Sim", "wait Salvar", "type Atendimentos 300", "tap Salvar", "wait Atendimentos | 358 | 300",
                 "pull", "wait Senhas na Fila",
@@ -71,7 +68,7 @@ namespace ZendeVik.Tests
         [Fact]
         public void TrocarPerfilMostraOAtivoEReconstroiNiveisECardsDoOutro()
         {
-            var saida = new Celular().Rodar(Depois(
+            var saida = new Celular().Rodar(Celular.DepoisDoLogin(
                 "tap Grupo Horizonte", "wait Agência Centro", "tap Agência Centro", "wait [botão Agência Centro]",
                 "tap Trocar Perfil", "wait Visão completa", "tap Visão completa", "wait Visão completa",
                 "tap Operação sem regionais", "wait Senhas na Fila"));

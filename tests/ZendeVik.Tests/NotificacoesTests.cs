@@ -1,4 +1,3 @@
-using System.Linq;
 using Xunit;
 
 namespace ZendeVik.Tests
@@ -8,8 +7,7 @@ namespace ZendeVik.Tests
         [Fact]
         public void PushRecebidoEhGuardadoContadoLidoEAbertoLevaALista()
         {
-            var saida = new Celular().Rodar(Celular.Login.Concat(new[]
-            {
+            var saida = new Celular().Rodar(Celular.DepoisDoLogin(
                 "push {\"id\":\"n1\",\"texto\":\"Fila alta na Agência Centro\",\"idUnidade\":61}",
                 "wait [badge 1]",
                 "tap notificacao.png",
@@ -23,8 +21,7 @@ namespace ZendeVik.Tests
                 "tap perfil.png",
                 "wait Sair",
                 "back",
-                "wait Guichê parado",
-            }).ToArray());
+                "wait Guichê parado"));
 
             Assert.DoesNotContain("FALHOU", saida);
             // Lida, a notificação deixa o negrito.

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -7,8 +6,6 @@ namespace ZendeVik.Tests
 {
     public class TelefonesNotificacoesTests
     {
-        static string[] DepoisDoLogin(params string[] comandos) => Celular.Login.Concat(comandos).ToArray();
-
         /// <summary>O que a tela mostrou no último `wait` da saída.</summary>
         static string UltimaTela(string saida) => saida.Substring(saida.LastIndexOf("> wait"));
 
@@ -16,7 +13,7 @@ namespace ZendeVik.Tests
         public void TelefoneNovoGuardadoEditadoLigadoEExcluido()
         {
             var celular = new Celular();
-            var primeiro = celular.Rodar(DepoisDoLogin(
+            var primeiro = celular.Rodar(Celular.DepoisDoLogin(
                 "tap telefone.png", "wait Helena Duarte", "tap Novo", "wait Número do Telefone",
                 "tap Salvar", "answer Fechar",
                 "type Contato Joana", "type Número do Telefone 11912345678", "tap Salvar", "wait - Joana |"));
@@ -44,7 +41,7 @@ namespace ZendeVik.Tests
         [Fact]
         public void ImportarNegadoAvisaEPermitidoAdicionaOContatoEscolhido()
         {
-            var saida = new Celular().Rodar(DepoisDoLogin(
+            var saida = new Celular().Rodar(Celular.DepoisDoLogin(
                 "tap telefone.png", "wait Helena Duarte", "tap Importar", "answer Negar", "answer Fechar",
                 "tap Importar", "answer Fechar", "answer Permitir", "wait Carla Mendes",
                 "tap Carla Mendes", "wait Carla Mendes | (31)3456-7890 | [imagem"));
@@ -59,7 +56,7 @@ namespace ZendeVik.Tests
         [Fact]
         public void NotificacaoExcluidaUmaETodasENavegarAbreAHomeDaUnidade()
         {
-            var saida = new Celular().Rodar(DepoisDoLogin(
+            var saida = new Celular().Rodar(Celular.DepoisDoLogin(
                 "push {\"id\":\"n1\",\"texto\":\"Fila alta na Agência Centro\",\"idUnidade\":61}",
                 "push {\"id\":\"n2\",\"texto\":\"Guichê parado\",\"idUnidade\":62}",
                 "tap notificacao.png", "wait Guichê parado", "tap Guichê parado", "wait Texto",
