@@ -286,7 +286,8 @@ namespace ZendeVik.ViewModel
 				}
 
 
-				string tipo = "";
+				// Starts at the company, so a user with no level below it still gets a root.
+				string tipo = NivelEnum.Empresa;
 
 				foreach (Nivel secao in secoes)
 				{
@@ -510,6 +511,25 @@ namespace ZendeVik.ViewModel
 					{
 						Utilidades.NivelRoot = unidades[0];
 					}					
+				}
+				else if (tipo.Equals(NivelEnum.Secao))
+				{
+					if (secoes.Count > 1)
+					{
+						if (VerificaPaisIguais(secoes))
+						{
+							Utilidades.NivelRoot = new Nivel(NivelEnum.Unidade, secoes[0].IdPai, "", null);
+						}
+						else
+						{
+							Utilidades.NivelRoot = empresa;
+						}
+						Utilidades.NivelRoot.Filhos = secoes;
+					}
+					else
+					{
+						Utilidades.NivelRoot = secoes[0];
+					}
 				}
 
                 RemoveNosDesabilitados(Utilidades.NivelRoot);

@@ -28,5 +28,15 @@ namespace ZendeVik.Tests
             Assert.Contains("=== Home — Grupo Horizonte ===", saida);
             Assert.Contains("[card] Atendimentos | 358 |", saida);
         }
+
+        [Fact]
+        public void UsuarioDeUmaSoSecaoChegaNaHomeDaSecao()
+        {
+            var saida = new Celular().Rodar("type Usuário balcao", "type Senha zendevik", "tap ENTRAR", "wait Pular", "tap Pular", "wait Atendimentos |");
+
+            Assert.DoesNotContain("FALHOU", saida);
+            Assert.Contains("=== Home — Balcão ===", saida);
+            Assert.Contains("[card] Atendimentos | 44 |", saida);
+        }
     }
 }
