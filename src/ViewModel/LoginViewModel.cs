@@ -538,6 +538,12 @@ namespace ZendeVik.ViewModel
 				{
 					Device.BeginInvokeOnMainThread(() =>
 					{
+						// The automatic entry's waiting page is closed, as on the other ways out.
+						if (automatico)
+						{
+							Navigation.PopModalAsync();
+						}
+
 						UserDialogs.Instance.Alert(new AlertConfig
 						{
 							Title = "Erro",

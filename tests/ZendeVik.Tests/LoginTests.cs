@@ -38,5 +38,18 @@ namespace ZendeVik.Tests
             Assert.Contains("=== Home — Balcão ===", saida);
             Assert.Contains("[card] Atendimentos | 44 |", saida);
         }
+
+        [Fact]
+        public void UsuarioSemPermissoesEhAvisadoEFicaNoLoginTambemNaEntradaAutomatica()
+        {
+            var celular = new Celular();
+            var primeiro = celular.Rodar("type Usuário visitante", "type Senha zendevik", "tap ENTRAR", "wait permissões", "answer Fechar", "wait [botão ENTRAR]");
+            var segundo = celular.Rodar("wait permissões", "answer Fechar", "wait [botão ENTRAR]");
+
+            Assert.DoesNotContain("FALHOU", primeiro + segundo);
+            Assert.Contains("[alerta] Erro: Você não tem permissões cadastradas para acessar o aplicativo. (Fechar)", primeiro);
+            // A página Aguarde da entrada automática se fecha.
+            Assert.Contains("=== Login ===", segundo.Substring(segundo.LastIndexOf("> wait")));
+        }
     }
 }
