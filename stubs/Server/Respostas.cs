@@ -132,10 +132,11 @@ public static class Respostas
 
     static object ListagemSenha(Dados dados, Usuario usuario, JsonObject pedido)
     {
-        var unidade = Alvo(dados, usuario, "unidade", Inteiro(pedido, "id_unidade"), null);
+        // Quem só tem uma seção vê as senhas dela: a permissão se confere em cada seção.
+        var unidade = dados.Buscar("unidade", Inteiro(pedido, "id_unidade"), null);
         var idSecao = Inteiro(pedido, "id_secao") ?? 0;
         var senhas = unidade == null ? [] : unidade.Filhos
-            .Where(s => s.Tipo == "secao" && (idSecao == 0 || s.Id == idSecao))
+            .Where(s => s.Tipo == "secao" && (idSecao == 0 || s.Id == idSecao) && dados.Permitido(usuario, s))
             .SelectMany(s => s.Senhas.Select(senha => new
             {
                 nome_secao = s.Nome,
