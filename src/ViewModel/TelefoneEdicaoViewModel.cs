@@ -23,7 +23,8 @@ namespace ZendeVik.ViewModel
         public string Nome
         {
             get { return GetValue<string>("Nome"); }
-            set { SetValue(value, "Nome"); }
+            // ',' and ';' separate the stored records and their fields, so a name drops them.
+            set { SetValue(value?.Replace(",", "").Replace(";", ""), "Nome"); }
         }
 
         public string Telefone
@@ -87,7 +88,7 @@ namespace ZendeVik.ViewModel
                         {
                             var tel = item.Split(';');
                             // Only well-formed records with three non-empty fields are matched; a
-                            // name or number containing ',' or ';' would split wrongly.
+                            // number containing ',' or ';' would split wrongly.
                             if (tel.Length == 3 && !tel[0].Equals("") && !tel[1].Equals("") && !tel[2].Equals(""))
                             {
                                 if (int.Parse(tel[0].ToString()) == this.tel.Id)

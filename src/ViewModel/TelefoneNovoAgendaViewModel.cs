@@ -96,7 +96,8 @@ namespace ZendeVik.ViewModel
             var numero = int.Parse(Application.Current.Properties["ContadorTelefone"].ToString());
             numero++;
             Utilidades.AdicionaPropriedade("ContadorTelefone", numero.ToString());
-            peopleNumbers = peopleNumbers + "," + numero + ";" + selecionado.Nome + ";" + selecionado.Numero;
+            // A contact's ',' and ';' would split the stored record, so its name drops them.
+            peopleNumbers = peopleNumbers + "," + numero + ";" + selecionado.Nome.Replace(",", "").Replace(";", "") + ";" + selecionado.Numero;
             Utilidades.AdicionaPropriedade(propriedade, peopleNumbers);
             Navigation.PopAsync();
             UserDialogs.Instance.Toast("Telefone adicionado com sucesso.");
