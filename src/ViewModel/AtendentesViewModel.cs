@@ -135,9 +135,10 @@ namespace ZendeVik.ViewModel
                                 if (x.Response.Lista != null && x.Response.Lista.Count > 0)
                                 {
                                     // Only the first entry of the list is used; the request asks
-                                    // for a single attendant by id.
+                                    // for a single attendant by id. The reply arrives off the main
+                                    // thread, so the bound list is rebuilt on the main thread.
                                     Atendente = x.Response.Lista.ToArray()[0];
-                                    MontarDados();
+                                    Device.BeginInvokeOnMainThread(MontarDados);
                                 }
                                 // The busy flag is cleared here inside the callback, since the
                                 // await below can return before the reply arrives.

@@ -176,10 +176,9 @@ namespace ZendeVik.ViewModel
                                         nivelPai.Filhos.Add(new Model.Nivel(NivelEnum.Secao, filho.Id, filho.Nome, nivelPai.Id));
                                     }
                                 }
-                                // This runs inside the websocket callback, which is not marshalled
-                                // to the main thread here, yet it changes the bound Items
-                                // collection.
-                                MontaItens(extratificar);
+                                // This runs inside the websocket callback, off the main thread, so
+                                // the bound Items collection is rebuilt on the main thread.
+                                Device.BeginInvokeOnMainThread(() => MontaItens(extratificar));
                             };
 
                             JObject JObj = new JObject(new JProperty("tipo", "extratificar"),
