@@ -197,12 +197,13 @@ namespace ZendeVik.ViewModel
                             }
                             await MensagemWebsocket(JObj, action, null);
 
-                            // The spinner is cleared once the request call returns. If the call
-                            // throws, control jumps to the catch, so IsRefreshing stays true.
+                            // The spinner is cleared once the request call returns, or in the
+                            // catch when it throws.
                             IsRefreshing = false;
                         }
                         catch (Exception)
                         {
+                            IsRefreshing = false;
                             UserDialogs.Instance.Alert(new AlertConfig { Title = "", Message = "Não foi possível buscar os dados. Verifique sua conexão com a internet e tente novamente.", OkText = "Fechar" });
                         }
                     }

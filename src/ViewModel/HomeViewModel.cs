@@ -529,8 +529,8 @@ namespace ZendeVik.ViewModel
         {
             get
             {
-                // Turns on the pull-to-refresh spinner. Only the success callback turns it off
-                // again, so a failed send leaves it running.
+                // Turns on the pull-to-refresh spinner. The reply callback turns it off again,
+                // as does Atualizar's catch when the request cannot be built.
                 return new Command(() =>
                 {
                     if (Utilidades.ValidaUltimoToque())
@@ -606,6 +606,7 @@ namespace ZendeVik.ViewModel
             }
             catch (Exception)
             {
+                IsOcupado = false;
                 UserDialogs.Instance.Alert(new AlertConfig
                 {
                     Title = "",
