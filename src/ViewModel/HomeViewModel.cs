@@ -267,13 +267,13 @@ namespace ZendeVik.ViewModel
                 {
                     string result = await page.DisplayActionSheet("Mais", "Cancelar", null, new string[] { "Home", "Atualizar"});
 
-                    // DisplayActionSheet can return null when the sheet is dismissed, and Equals
-                    // would then throw.
-                    if(result.Equals("Atualizar"))
+                    // DisplayActionSheet can return null when the sheet is dismissed, which
+                    // matches neither option.
+                    if(result == "Atualizar")
                     {
                         AtualizarCommand.Execute(null);
                     }
-                    else if(result.Equals("Home"))
+                    else if(result == "Home")
                     {
                         HomeCommand.Execute(null);
                     }
@@ -633,9 +633,9 @@ namespace ZendeVik.ViewModel
             {
                 return new Command(async () =>
                 {
-                    // Needs a loaded Situacao. Before the first reply, situacao.Response is null
-                    // and the tap throws.
-                    await page.Navigation.PushAsync(new Telefones(nivel.Nome, nivel.Tipo, (int)nivel.Id, situacao.Response.Telefone, situacao.Response.NomeResponsavel));
+                    // Before the first reply, situacao.Response is null and the list opens
+                    // without the level's own number.
+                    await page.Navigation.PushAsync(new Telefones(nivel.Nome, nivel.Tipo, (int)nivel.Id, situacao.Response?.Telefone, situacao.Response?.NomeResponsavel));
                 });
             }
         }
