@@ -60,8 +60,9 @@ namespace ZendeVik.ViewModel
                     if (Pesquisa != null && Pesquisa.Length > 0)
                     {
                         // Both sides are upper-cased and stripped of accents, so "sao" matches
-                        // "São Paulo". The match is a substring test, not a prefix test.
-                        NosEncontrados = Lista.FindAll(x => Utilidades.RemoveAcentos(x.Nome.ToUpper()).Contains(Utilidades.RemoveAcentos(Pesquisa.ToUpper())));
+                        // "São Paulo". The match is a substring test, not a prefix test. A node
+                        // without a name never matches.
+                        NosEncontrados = Lista.FindAll(x => x.Nome != null && Utilidades.RemoveAcentos(x.Nome.ToUpper()).Contains(Utilidades.RemoveAcentos(Pesquisa.ToUpper())));
                     }
                     else
                     {
