@@ -181,6 +181,9 @@ namespace ZendeVik.ViewModel
             }
             catch (Exception ex)
             {
+                // No reply can come for a request that was not sent, so its listener goes too.
+                MessagingCenter.Unsubscribe<string>(this, correlationId);
+
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     UserDialogs.Instance.HideLoading();
