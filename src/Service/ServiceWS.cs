@@ -12,7 +12,7 @@ namespace ZendeVik.Service
 {
     class ServiceWS
     {
-        private static readonly string EnderecoBase = Environment.GetEnvironmentVariable("ZENDEVIK_API") ?? "http://www.live-api.example:80/api/";
+        private static readonly string EnderecoBase = Environment.GetEnvironmentVariable("ZENDEVIK_API") ?? "https://www.live-api.example/api/";
 
         public static async Task<string> BuscaToken(String usuario, String senha)
         {

@@ -17,7 +17,7 @@ namespace ZendeVik.Service
     {
         public static ClientWebSocket client = new ClientWebSocket();
         public static int CorrelationId = 0;
-        private static readonly string url = Environment.GetEnvironmentVariable("ZENDEVIK_WS") ?? "ws://www.live-api.example/connect/";
+        private static readonly string url = Environment.GetEnvironmentVariable("ZENDEVIK_WS") ?? "wss://www.live-api.example/connect/";
         public static async Task<string> ConnectToServerAsync()
         {
             await client.ConnectAsync(new Uri(url + Application.Current.Properties["token"].ToString()), CancellationToken.None);
