@@ -19,12 +19,12 @@ namespace ZendeVik.Service
             try
             {
                 var url = EnderecoBase + "requiretoken";
-                var client = new HttpClient();
+                using var client = new HttpClient();
                 client.Timeout = TimeSpan.FromSeconds(30);
 
                 JObject body = new JObject(new JProperty("usuario", usuario), new JProperty("senha", senha));
 
-                var response = await client.PostAsync(url, new StringContent(body.ToString()));
+                using var response = await client.PostAsync(url, new StringContent(body.ToString()));
 
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
