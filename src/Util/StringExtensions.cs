@@ -54,7 +54,7 @@ namespace ZendeVik.Util {
         }
 
         public static bool MailValid(this string self) {            
-            return Regex.Match(self, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$").Success;
+            return Regex.Match(self, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$").Success;
         }
     }
 }

@@ -27,6 +27,7 @@ namespace ZendeVik.Tests
         public void EmailValido()
         {
             Assert.True("gestor@zendevik.com.br".MailValid());
+            Assert.True("gestor@zendevik.info".MailValid());
             Assert.False("gestor@zendevik".MailValid());
         }
     }
