@@ -59,6 +59,10 @@ namespace ZendeVik.View
         {
             base.OnAppearing();
 
+            // The inputs are added on the first appearance only; the page can appear again.
+            if (GridEmpresa.Children.Count > 1)
+                return;
+
             // The order of this array decides which grid gets each input: index 0 goes to
             // GridEmpresa through index 7 to GridSecao, so the array order and the if chains below
             // must stay in step.

@@ -40,6 +40,10 @@ namespace ZendeVik.View
         {
             base.OnAppearing();
 
+            // The editor is added on the first appearance only; the page can appear again.
+            if (GridEdicao.Children.Count > 1)
+                return;
+
             // Content types other than Tempo and Quantidade get no editor, leaving only the
             // description label.
             if (Informacao.TipoConteudo.Equals(TipoConteudoEnum.Tempo))
@@ -53,8 +57,6 @@ namespace ZendeVik.View
                 datePicker.SetBinding(TimePicker.TimeProperty, "MetaTempo");
                 Grid.SetRow(datePicker, 0);
                 Grid.SetColumn(datePicker, 1);
-                // OnAppearing runs each time the page is shown, so returning to it adds another
-                // picker to the same cell; both share row 0, column 1.
                 GridEdicao.Children.Add(datePicker);
 
             }
