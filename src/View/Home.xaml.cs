@@ -124,7 +124,8 @@ namespace ZendeVik.View
                     {
                         Button button = (Button)sender;
                         // Se não é última posição, navega
-                        if (int.Parse(button.ClassId) != (NiveisNavegacao.Count - 1))
+                        // s holds the number of buttons shown once the loop has ended.
+                        if (int.Parse(button.ClassId) != (s - 1))
                         {
                             ((HomeViewModel)BindingContext).IrParaNivel(NiveisNavegacao[int.Parse(button.StyleId)], NiveisNavegacao);
                         }
