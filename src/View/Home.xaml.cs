@@ -141,19 +141,17 @@ namespace ZendeVik.View
             }
         }
 
-        public void MontarTela(Situacao situacao)
+        public async void MontarTela(Situacao situacao)
         {
             try
             {
                 UserDialogs.Instance.ShowLoading("Por favor, aguarde...");
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await Montar(situacao);
-                    UserDialogs.Instance.HideLoading();
-                });
+                await Montar(situacao);
+                UserDialogs.Instance.HideLoading();
             }
             catch(Exception e)
             {
+                UserDialogs.Instance.HideLoading();
                 UserDialogs.Instance.Alert(new Acr.UserDialogs.AlertConfig()
                 {
                     Title = "Erro",
@@ -165,12 +163,11 @@ namespace ZendeVik.View
 
         private Task Montar(Situacao situacao)
         {
-            // The returned task completes once the UI work has been queued on the main thread, not
-            // once the cards are built. Awaiting it therefore does not wait for the grid to be
-            // filled.
+            // The returned task completes once the cards are built on the main thread, and
+            // carries any failure in building them.
             Task task = Task.Run(() =>
             {
-                Device.BeginInvokeOnMainThread(() => 
+                return Device.InvokeOnMainThreadAsync(() => 
                 {
                     // Both counters must start at zero on every rebuild. The row and column
                     // lookups subtract qtdCardsRemovidos, and AdicionaCard grows rows from
