@@ -176,6 +176,9 @@ namespace ZendeVik.View
                     qtdCardsRemovidos = 0;
                     GridInformacoes.Children.Clear();
                     GridInformacoes.RowDefinitions.Clear();
+                    // The cards' long-press subscriptions go with them; each new card subscribes
+                    // again.
+                    MessagingCenter.Unsubscribe<string>(this, "iOSCardLongPress");
 
                     foreach (Informacao informacao in Utilidades.Informacoes)
                     {
